@@ -9,7 +9,7 @@ using KTlExfobBD.ServiceReference;
 
 namespace Kactus
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KTlExfobServer : IKTlExfobWCF
     {
         static readonly SortedDictionary<string, List<byte[]>> Providers = new SortedDictionary<string, List<byte[]>>();
