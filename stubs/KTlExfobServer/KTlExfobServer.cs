@@ -21,7 +21,7 @@ namespace Kactus
         public static ServiceHost Start(int port)
         {
             ServiceHost host = new ServiceHost(typeof(KTlExfobServer), new Uri("net.tcp://localhost:" + port + "/"));
-            host.AddServiceEndpoint(typeof(IKTlExfobWCF), new NetTcpBinding(SecurityMode.None), "IKTlExfobWCF");
+            host.AddServiceEndpoint(typeof(IKTlExfobWCF), new NetTcpBinding(SecurityMode.Transport), "IKTlExfobWCF");
             host.Open();
             return host;
         }

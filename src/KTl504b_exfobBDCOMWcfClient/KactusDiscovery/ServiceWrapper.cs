@@ -11,7 +11,7 @@ namespace KactusDiscovery
         public ServiceWrapper(String valueA, String valueB)
         {
             EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address);
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), address);
             Channel = factory.CreateChannel();
         }
     }
