@@ -11,7 +11,7 @@ namespace KTlExfobBD
     [Guid("FD75FCD2-C233-4510-80B5-80119A343168")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String host, String port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -46,21 +46,21 @@ namespace KTlExfobBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String host, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
-            ServiceWrapper<KTlExfobBD.ServiceReference.IKTlExfobWCF> service = new ServiceWrapper<IKTlExfobWCF>(valueA, valueB);
+            ServiceWrapper<KTlExfobBD.ServiceReference.IKTlExfobWCF> service = new ServiceWrapper<IKTlExfobWCF>(host, port);
             com = service.Channel;
         }
 
