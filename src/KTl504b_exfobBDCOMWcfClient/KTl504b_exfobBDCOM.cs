@@ -60,8 +60,7 @@ namespace KTlExfobBD
             g_host = host;
             g_port = port;
 
-            ServiceWrapper<KTlExfobBD.ServiceReference.IKTlExfobWCF> service = new ServiceWrapper<IKTlExfobWCF>(host, port);
-            com = service.Channel;
+            com = new ServiceWrapper<IKTlExfobWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -111,11 +110,11 @@ namespace KTlExfobBD
             if (Params is DBNull) Params = "";
 
             object[] l_params;
-            if (Params is object[] && !(Params is DBNull)) l_params = (object[])Params;
+            if (Params is object[]) l_params = (object[])Params;
             else
             {
                 l_params = new object[1];
-                l_params[0] = (object)Params;
+                l_params[0] = Params;
             }
             try
             {
@@ -155,7 +154,7 @@ namespace KTlExfobBD
             else
             {
                 l_params = new object[1];
-                l_params[0] = (object)"";
+                l_params[0] = "";
             }
             try
             {
@@ -287,7 +286,7 @@ namespace KTlExfobBD
                 object[] l_params = (object[])p_data_in;
                 object[] l_params1;
                 int result = com.ProgramLogin(l_params, out l_params1, out p_txtError);
-                p_data_out = (object)l_params1;
+                p_data_out = l_params1;
                 return result;
             }
             catch (FaultException e)
@@ -296,13 +295,13 @@ namespace KTlExfobBD
             }
             catch (CommunicationException e)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
             }
             catch (System.TimeoutException e)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
                 return 0;
             }
@@ -431,8 +430,7 @@ namespace KTlExfobBD
             try
             {
                 object[] p_pDataIN = (object[])pDataIN;
-                int result = com.GenerarRMT(p_pDataIN);
-                return result;
+                return com.GenerarRMT(p_pDataIN);
             }
             catch (FaultException e)
             {
